@@ -1,0 +1,8 @@
+using Nest.Core.Domain;
+
+namespace Nest.Core.Domain
+{
+    public class APIHandler
+    {
+    }
+}
