@@ -2,7 +2,6 @@ using Nest.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Nest.Core.Domain.Events;
 
 namespace Nest.Core.Domain
 {

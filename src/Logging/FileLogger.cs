@@ -29,6 +29,8 @@ namespace Nest.Core.Logging
 
         public void OnStopLogging()
         {
+            Logger.OnLog -= OnLog;
+            Logger.OnStopLogging -= OnStopLogging;
             streamWriter.Close();
             fileStream.Close();
         }

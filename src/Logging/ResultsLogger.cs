@@ -20,7 +20,7 @@ namespace Nest.Core.Logging
         {
             results.ForEach((r) =>
             {
-                if (r.ResultType == ResultType.ATTRIBUTE_UPDATED && IgnoreValueUpdates) return;
+                if (r.ResultType == (int) ResultType.ValueChange && IgnoreValueUpdates) return;
                 Logger.Log($"{r.ResultType} | {r.ResultData}");
             });
         }

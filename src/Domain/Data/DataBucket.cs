@@ -530,7 +530,7 @@ namespace Nest.Core.Domain.Data
         public T OriginalValue { get; private set; }
         
         /// <summary>
-        /// Set only by MakeUnsigned; nothing shown here reads it.
+        /// Set only by MakeUnsigned; Value then reads a negative number as zero.
         /// </summary>
         private bool unsigned;
         public List<ValueModifier> Modifiers = new List<ValueModifier>();
