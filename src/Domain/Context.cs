@@ -99,10 +99,19 @@ namespace Nest.Core.Domain {
             NestObjects.Add(nestObject);
             nestObject.Context = this;
             ResultsHandler.CreateObject(nestObject);
+            nestObject.Create();
         }
 
+        /// <summary>
+        /// Ticks the objects, then each coroutine over a copy, since a coroutine may stop itself,
+        /// and drops the coroutines that are done.
+        /// </summary>
         public void Tick() {
             NestObjects.ForEach(e => e.Tick());
+            foreach (Coroutine coroutine in Coroutines.ToList()) {
+                if (!coroutine.IsDone) coroutine.Tick();
+            }
+            Coroutines.RemoveAll(c => c.IsDone);
         }
 
         /// <summary>

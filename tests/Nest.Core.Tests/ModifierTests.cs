@@ -74,12 +74,27 @@ namespace Nest.Core.Tests
             Assert.Equal(new object[] {23}, heard);
         }
 
+        [Fact]
+        public void ModVarsCompareAndEqualByValue()
+        {
+            var sorted = new List<ModVar<int>> {new ModVar<int>(10, "a"), new ModVar<int>(5, "a"), new ModVar<int>(7, "a")};
+            sorted.Sort();
+            Assert.Equal(new[] {5, 7, 10}, sorted.ConvertAll(m => m.Value));
+            Assert.True(new ModVar<int>(10).CompareTo(5) > 0);
+
+            var empty = new ModVar<string>(null, "name");
+            Assert.True(empty.Equals(empty));
+            Assert.True(empty == new ModVar<string>(null, "name"));
+            Assert.False(new ModVar<string>("x", "name") == empty);
+            Assert.True(new ModVar<int>(7, "a") == 7);
+        }
+
         [Theory]
         [InlineData(5, ChangeType.Add, 10, 15)]
         [InlineData(5, ChangeType.Subtract, 10, 5)]
         [InlineData(3, ChangeType.Multiply, 10, 30)]
-        [InlineData(50, ChangeType.AddPercentage, 10, 15)]
-        [InlineData(50, ChangeType.RemovePercentage, 10, 5)]
+        [InlineData(15, ChangeType.AddPercentage, 200, 230)]
+        [InlineData(80, ChangeType.RemovePercentage, 10, 2)]
         [InlineData(2, ChangeType.Divide, 7, 3)]
         [InlineData(4, ChangeType.MakeLessThan, 10, 4)]
         [InlineData(40, ChangeType.MakeMoreThan, 10, 40)]

@@ -209,12 +209,12 @@ namespace Nest.Core.Domain.Data
                                 return a - b;
                             case AttributeChangeType.Multiply:
                                 return (b * a);
-                            // Percentages are whole numbers: a=200, b=15 gives 200*1.15=230, and
-                            // RemovePercentage gives 170. The cast truncates toward zero.
+                            // Percentages are whole numbers: a=200, b=15 gives 200*115/100=230, and
+                            // RemovePercentage gives 170. Only the exact result is truncated toward zero.
                             case AttributeChangeType.AddPercentage:
-                                return (int) (a * (1 + b / 100.0));
+                                return (int) (a * (100 + b) / 100.0);
                             case AttributeChangeType.RemovePercentage:
-                                return (int) (a * (1 - b / 100.0));
+                                return (int) (a * (100 - b) / 100.0);
                             // Divides in double and then truncates: 7/2 gives 3. A zero divisor
                             // gives infinity or NaN, and casting that to int does not throw.
                             case AttributeChangeType.Divide:
@@ -303,13 +303,14 @@ namespace Nest.Core.Domain.Data
         public int Id;
 
         /// <summary>
-        /// Only a negative id draws a random one. Otherwise Id stays at its default of 0, and the
-        /// id argument is never stored.
+        /// Only a negative id draws a new one; any other id is kept.
         /// </summary>
         public DataBucket(int id = -1, string name = "")
         {
             if (id < 0)
                 Id = RNG.NextId;
+            else
+                Id = id;
             Name = string.IsNullOrEmpty(name) ? $"Nest Data Bucket #{Id} [Instance]" : name;
 
         }
@@ -536,8 +537,8 @@ namespace Nest.Core.Domain.Data
         public List<ValueModifier> Modifiers = new List<ValueModifier>();
 
         /// <summary>
-        /// Restores the base value from the "Value" entry, which GetObjectData writes from the
-        /// current Value. A round trip therefore turns the modified value into the new original.
+        /// Restores the base value from the "Value" entry, which GetObjectData writes from
+        /// OriginalValue, and the modifiers beside it.
         /// </summary>
         public ModVar(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
@@ -650,15 +651,14 @@ namespace Nest.Core.Domain.Data
         public static bool operator !=(ModVar<T> value1, T value2) => !(value1 == value2);
 
         /// <summary>
-        /// Returns false if either side's value is null, even when both are null, so the check on
-        /// our own value returns false too.
+        /// Two null values are equal; otherwise the names and values must match.
         /// </summary>
         public bool Equals(ModVar<T> other)
         {
-            if (ReferenceEquals(other, null) || other.Value == null) return false;
+            if (ReferenceEquals(other, null)) return false;
             if (Value == null) return other.Value == null;
 
-            return other.Name == Name && other.Value.Equals(Value);
+            return other.Name == Name && Value.Equals(other.Value);
         }
 
         /// <summary>
@@ -673,7 +673,7 @@ namespace Nest.Core.Domain.Data
             SerializationFormatter = true)]
         public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
-            info.AddValue("Value", Value);
+            info.AddValue("Value", OriginalValue);
             info.AddValue("Name", Name);
             info.AddValue("Modifiers", Modifiers);
         }
@@ -689,19 +689,18 @@ namespace Nest.Core.Domain.Data
         }
 
         /// <summary>
-        /// Compares other against this, so the sign is the reverse of the usual CompareTo. Values
-        /// that can't be compared count as equal.
+        /// Compares Value against other. Values that can't be compared count as equal.
         /// </summary>
         public int CompareTo(T other)
         {
-            if (other is IComparable comparable)
+            if (Value is IComparable comparable)
             {
-                return comparable.CompareTo(Value);
+                return comparable.CompareTo(other);
             }
             
-            if (other is IComparable<T> comparableT)
+            if (Value is IComparable<T> comparableT)
             {
-                return comparableT.CompareTo(Value);
+                return comparableT.CompareTo(other);
             }
 
             return 0;

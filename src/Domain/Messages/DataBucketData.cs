@@ -67,7 +67,7 @@ namespace Nest.Core.Domain.Messages {
         }
 
         /// <summary>
-        /// Copies only values stored by type through UpdateValue, and builds a plain DataBucketData
+        /// Copies each value under its name through UpdateValue, and builds a plain DataBucketData
         /// even for a subclass.
         /// </summary>
         public virtual DataBucketData Clone {
@@ -77,7 +77,7 @@ namespace Nest.Core.Domain.Messages {
                     Id = Id,
                 };
                 foreach (var a in Attributes) {
-                    clone.UpdateValue(a.Type, a.Value.Value);
+                    clone.UpdateValue(a.Name, a.Value.Value);
                 }
 
                 return clone;
