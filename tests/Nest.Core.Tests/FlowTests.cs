@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Nest.Core.Domain;
+using Nest.Core.Domain.Messages;
 using Nest.Core.Flows;
 using Xunit;
 
@@ -73,6 +74,76 @@ namespace Nest.Core.Tests
             Assert.Equal(2, count);
             Assert.True(self.IsDone);
             Assert.Empty(context.Coroutines);
+        }
+
+        [Fact]
+        public void ActorRegistersActionsAndAnswersRequestsOnce()
+        {
+            var context = new Context();
+            var actor = new TestActor(context, new Hero(context));
+            var kept = new Strike(actor.Player, requiresTarget: false);
+            var dropped = new Strike(actor.Player, requiresTarget: false);
+            actor.RegisterActions(new List<PlayerAction> {kept, dropped});
+            actor.RegisterAction(kept);
+            actor.DeregisterAction(dropped.Id);
+            Assert.Equal(new[] {$"enable {kept.Id}", $"enable {dropped.Id}", $"disable {dropped.Id}"}, actor.Calls);
+
+            var chosen = new List<string>();
+            actor.SetPermanentCallback((action, p) => chosen.Add($"permanent {action.Id}"));
+            var offered = new Strike(actor.Player, requiresTarget: false);
+            actor.RequestAction(new List<PlayerAction> {offered}, (action, p) => chosen.Add($"once {action.Id}"));
+            actor.Callback(-1, null);
+            actor.Callback(offered.Id, null);
+            actor.Callback(offered.Id, null);
+            actor.Callback(kept.Id, null);
+            Assert.Equal(new[] {$"once {offered.Id}", $"permanent {kept.Id}"}, chosen);
+            Assert.Equal("request 1", actor.Calls[3]);
+
+            actor.DeregisterActions(new List<PlayerAction> {kept});
+            Assert.Empty(actor.CurrentAvailableActions);
+        }
+
+        [Fact]
+        public void WaitForPlayerResponseRunsTheChosenAction()
+        {
+            var context = new Context();
+            var actor = new TestActor(context, new Hero(context)) {AnswerAtOnce = true};
+            var target = new Unit(context, hp: 10);
+
+            IEnumerator<IFlowResponse> Turn()
+            {
+                var strike = new Strike(actor.Player, new List<NestObject> {target});
+                yield return new WaitForPlayerResponse(new List<PlayerAction> {strike}, actor);
+            }
+
+            var turn = context.StartCoroutine(Turn());
+            context.Tick();
+            context.Tick();
+
+            Assert.Equal(7, target.ValueOf<int>("hp"));
+            Assert.True(turn.IsDone);
+        }
+
+        [Fact]
+        public void ActionPrefersTheHeaviestTargetAndBecomesData()
+        {
+            var context = new Context();
+            var hero = new Hero(context);
+            var weak = new Unit(context, hp: 3);
+            var strong = new Unit(context, hp: 5);
+            var tie = new Unit(context, hp: 5);
+            var strike = new Strike(hero, new List<NestObject> {weak, strong, tie});
+
+            Assert.Same(strong, strike.PreferableTarget);
+            Assert.Equal(5, strike.MaxWeight);
+            Assert.Null(new Strike(hero).PreferableTarget);
+            Assert.Equal(double.NegativeInfinity, new Strike(hero).MaxWeight);
+            Assert.Equal(1, new Strike(hero, requiresTarget: false).MaxWeight);
+
+            PlayerActionData data = strike;
+            Assert.Equal(new[] {weak.Id, strong.Id, tie.Id}, data.AvailableTargetsIds);
+            Assert.Equal(3, data.GetValue<int>("damage"));
+            Assert.StartsWith($"Action #{strike.Id} (Strike). Available targets: 3\n\t| Entity #{weak.Id}\n", data.ToString());
         }
     }
 }
