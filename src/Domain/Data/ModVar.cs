@@ -36,10 +36,9 @@ namespace Nest.Core.Domain.Data
             }
         }
 
-        public bool Equals(T other)
-        {
-            if (Value == null) return other == null;
-            return EqualityComparer<T>.Default.Equals(Value, other);
-        }
+        /// <summary>
+        /// True when Value and other are both null, or when Value equals other.
+        /// </summary>
+        public bool Equals(T other) => EqualityComparer<T>.Default.Equals(Value, other);
     }
 }
