@@ -32,7 +32,7 @@ namespace Nest.Core.Domain
             if (HasAttribute(key)) return Attr(key);
             var attr = new Attribute()
             {
-                Type = val.GetType().ToString(),
+                Type = val?.GetType().ToString() ?? "Unknown (NULL)",
                 Value = new ModVar<object>(val, key)
             };
             Attributes.Add(attr);

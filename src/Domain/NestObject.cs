@@ -47,6 +47,7 @@ namespace Nest.Core.Domain
                 context = value;
                 context.RegisterNestObject(this);
                 TriggerCache.ForEach(t => this.Trigger(t.Type, t.Parameters));
+                TriggerCache.Clear();
                 OnReceiveContext();
             }
         }

@@ -66,12 +66,13 @@ namespace Nest.Core.Domain {
             if (RecentCallback != null) callback = RecentCallback;
             
             RecentCallback = null;
+            var answered = TemporaryActions.ToList();
             
             callback?.Invoke(actionId, parameters);
             
-            // Temporary actions are cleared after the callback, so the callback can still resolve
-            // the chosen action.
-            TemporaryActions.Clear();
+            // The answered temporary actions are removed after the callback, so the callback can
+            // still resolve the chosen action, and the actions of a request it makes stay.
+            answered.ForEach(a => TemporaryActions.Remove(a));
 
         }
 

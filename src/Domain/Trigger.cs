@@ -8,7 +8,8 @@ namespace Nest.Core.Domain {
         
         /// <summary>
         /// Arguments must match the delegate's signature. Any failure is wrapped in a plain
-        /// Exception that carries the message and stack trace as text.
+        /// Exception that carries the cause's message and stack trace as text, and the cause as
+        /// its InnerException: what the task itself threw, not the invocation's wrapper.
         /// </summary>
         public virtual object Invoke(params object[] parameters) {
             if (Context == null) throw new InvalidOperationException("Must first assign context to game taskType");
@@ -16,7 +17,8 @@ namespace Nest.Core.Domain {
                 return Task.DynamicInvoke(parameters); 
             }
             catch (Exception e) {
-                throw new Exception("Task failed to execute [" + e.Message + "," + e.StackTrace + "]");
+                Exception cause = (e as System.Reflection.TargetInvocationException)?.InnerException ?? e;
+                throw new Exception("Task failed to execute [" + cause.Message + "," + cause.StackTrace + "]", cause);
             }
         }
 

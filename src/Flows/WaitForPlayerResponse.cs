@@ -23,6 +23,13 @@ namespace Nest.Core.Flows
         void IFlowResponse.Tick()
         {
             if (IsDone || !receivedResponse) return;
+
+            // A step that is not done yet, such as a wait, is ticked again before the action moves on.
+            if (enumerator?.Current != null && !enumerator.Current.IsDone)
+            {
+                enumerator.Current.Tick();
+                return;
+            }
             
             if (enumerator == null || !enumerator.MoveNext())
             {
@@ -30,7 +37,7 @@ namespace Nest.Core.Flows
                 return;
             }
             
-            enumerator.Current.Tick();
+            enumerator.Current?.Tick();
         }
     }
 }

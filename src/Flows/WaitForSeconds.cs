@@ -17,7 +17,7 @@ namespace Nest.Core.Flows
 
         public WaitForSeconds(TimeSpan time)
         {
-            timer = new System.Threading.Timer(o => IsDone = true, null, time, time);
+            timer = new System.Threading.Timer(o => IsDone = true, null, time, Timeout.InfiniteTimeSpan);
         }
 
         void IFlowResponse.Tick() { }

@@ -15,8 +15,9 @@ namespace Nest.Core.Logging
                 filename = "Logs" + Path.DirectorySeparatorChar + "log" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
             }
             Filename = (filename + ".nlg").ToLower();
-            Directory.CreateDirectory(Path.GetDirectoryName(Filename));
-            fileStream = new FileStream(Filename, FileMode.OpenOrCreate);
+            string directory = Path.GetDirectoryName(Filename);
+            if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
+            fileStream = new FileStream(Filename, FileMode.Create);
             streamWriter = new StreamWriter(fileStream);
             Logger.OnLog += OnLog;
             Logger.OnStopLogging += OnStopLogging;

@@ -13,8 +13,13 @@ namespace Nest.Core.Logging
 
         private static readonly Destructor dummy = new Destructor();
 
+        /// <summary>
+        /// Stops logging when the process exits, where finalizers may not run, and when finalized.
+        /// </summary>
         private sealed class Destructor
         {
+            public Destructor() => AppDomain.CurrentDomain.ProcessExit += (sender, e) => OnStopLogging?.Invoke();
+
             ~Destructor() => OnStopLogging?.Invoke();
         }
         

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -6,7 +9,47 @@ namespace Nest.Core.Util
 {
     public static class Serializer
     {
-        private static readonly IFormatter Formatter = new BinaryFormatter();
+        private static readonly IFormatter Formatter = new BinaryFormatter { Binder = new NestTypesBinder() };
+
+        /// <summary>
+        /// Binds only the types that results and buckets are made of: this library's types and
+        /// their subclasses, primitives, enums, strings and the collections that hold them. Any
+        /// other type in the data is refused, so the data can't make the reader create it.
+        /// </summary>
+        private sealed class NestTypesBinder : SerializationBinder
+        {
+            private static readonly Type[] Collections =
+            {
+                typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>),
+                Type.GetType("System.Collections.Generic.GenericEqualityComparer`1")
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException("Type " + typeName + " is not read by the Serializer.");
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray) return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                    return (Collections.Contains(type.GetGenericTypeDefinition()) || IsOwn(type))
+                           && type.GetGenericArguments().All(IsAllowed);
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object)
+                       || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan)
+                       || IsOwn(type);
+            }
+
+            private static bool IsOwn(Type type)
+            {
+                for (; type != null; type = type.BaseType)
+                    if (type.Assembly == typeof(Serializer).Assembly) return true;
+                return false;
+            }
+        }
 
         /// <summary>
         /// Serializes an object to a byte array
@@ -54,23 +97,23 @@ namespace Nest.Core.Util
 
         public static void SerializeToFile(string file, object item)
         {
-            FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
-            binaryFormatter.Serialize(fileStream, item);
-            fileStream.Flush();
-            fileStream.Dispose();
-            fileStream.Close();
+            using (FileStream fileStream = new FileStream(file, FileMode.Create))
+            {
+                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Serialize(fileStream, item);
+                fileStream.Flush();
+            }
         }
 
         public static object DeserializeFromFile(string file)
         {
-            FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
-            var result = binaryFormatter.Deserialize(fileStream);
-            fileStream.Flush();
-            fileStream.Dispose();
-            fileStream.Close();
-            return result;
+            using (FileStream fileStream = new FileStream(file, FileMode.Open))
+            {
+                BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = Formatter.Binder };
+                var result = binaryFormatter.Deserialize(fileStream);
+                fileStream.Flush();
+                return result;
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Nest.Core.Domain;
 using Nest.Core.Domain.Data;
+using Nest.Core.Flows;
 
 namespace Nest.Core.Tests
 {
@@ -55,8 +56,9 @@ namespace Nest.Core.Tests
 
         public override IEnumerator<IFlowResponse> Use(params object[] parameters)
         {
+            yield return new WaitForTicks(2);
+            yield return null;
             ((NestObject) parameters[0]).ModifyValue("hp", Damage.Value, ValueModifier.AttributeChangeType.Subtract);
-            yield break;
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Nest.Core.Domain;
 using Nest.Core.Domain.Messages;
 using Nest.Core.Flows;
@@ -15,6 +16,7 @@ namespace Nest.Core.Tests
             var context = new Context();
             var steps = new List<string>();
             var ready = false;
+            var timers = System.Threading.Timer.ActiveCount;
 
             IEnumerator<IFlowResponse> Inner()
             {
@@ -50,6 +52,7 @@ namespace Nest.Core.Tests
             Assert.True(flow.IsDone);
             Assert.Equal("done", steps[3]);
             Assert.Empty(context.Coroutines);
+            Assert.Equal(timers, System.Threading.Timer.ActiveCount);
         }
 
         [Fact]
@@ -99,6 +102,13 @@ namespace Nest.Core.Tests
             Assert.Equal(new[] {$"once {offered.Id}", $"permanent {kept.Id}"}, chosen);
             Assert.Equal("request 1", actor.Calls[3]);
 
+            var next = new Strike(actor.Player, requiresTarget: false);
+            actor.RequestAction(new List<PlayerAction> {offered}, (action, p) =>
+                actor.RequestAction(new List<PlayerAction> {next}, (a, q) => chosen.Add($"next {a.Id}")));
+            actor.Callback(offered.Id, null);
+            actor.Callback(next.Id, null);
+            Assert.Equal($"next {next.Id}", chosen.Last());
+
             actor.DeregisterActions(new List<PlayerAction> {kept});
             Assert.Empty(actor.CurrentAvailableActions);
         }
@@ -117,7 +127,8 @@ namespace Nest.Core.Tests
             }
 
             var turn = context.StartCoroutine(Turn());
-            context.Tick();
+            for (var i = 0; i < 4; i++) context.Tick();
+            Assert.Equal(10, target.ValueOf<int>("hp"));
             context.Tick();
 
             Assert.Equal(7, target.ValueOf<int>("hp"));

@@ -46,6 +46,11 @@ namespace Nest.Core.Tests
             Assert.Equal(new[] {"1 started", "2 low health", "3 lost"}, lines);
             Assert.Equal("logs/nest-test.nlg", fileLogger.Filename);
             Assert.Equal(new[] {"started", "low health", "lost"}, File.ReadAllLines(fileLogger.Filename));
+
+            var plain = new FileLogger("nest-plain");
+            plain.OnStopLogging();
+            File.Delete(plain.Filename);
+            Assert.Equal("nest-plain.nlg", plain.Filename);
         }
 
         [Theory]

@@ -12,6 +12,13 @@ namespace Nest.Core.Tests
 {
     public class MessageTests
     {
+        private class Chest : DataBucket
+        {
+            public readonly ModVar<string> Label = new ModVar<string>(null, "Label");
+
+            public Chest() : base(5, "chest") { }
+        }
+
         [Fact]
         public void ObjectsAndPlayersBecomeMessagesWithTheirModVarFields()
         {
@@ -64,9 +71,10 @@ namespace Nest.Core.Tests
         [Fact]
         public void BucketDataKeepsItsIdAndClonesEachValueByName()
         {
-            var bucket = new DataBucket(5, "chest");
+            var bucket = new Chest();
             bucket.UpdateValue("hp", 10);
             bucket.UpdateValue("attack", 3);
+            bucket.UpdateValue("note", null);
 
             var clone = ((DataBucketData) bucket.MessageData).Clone;
 
@@ -74,7 +82,9 @@ namespace Nest.Core.Tests
             Assert.Equal("chest", clone.Name);
             Assert.Equal(10, clone.GetValue<int>("hp"));
             Assert.Equal(3, clone.GetValue<int>("attack"));
-            Assert.Equal(2, clone.Attributes.Count);
+            Assert.Null(clone.GetValue<string>("note"));
+            Assert.Null(clone.GetValue<string>("label"));
+            Assert.Equal(4, clone.Attributes.Count);
         }
 
         [Fact]
@@ -100,6 +110,8 @@ namespace Nest.Core.Tests
             Assert.Equal(13, fromFile.ValueOf<int>("hp"));
             Assert.Equal("chest", fromFile.Name);
             Assert.Equal(result.ToString(), fromString.ToString());
+            var foreign = Serializer.Serialize(new System.Text.StringBuilder("not a result"));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Serializer.Deserialize(foreign));
         }
     }
 }

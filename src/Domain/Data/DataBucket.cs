@@ -496,7 +496,7 @@ namespace Nest.Core.Domain.Data
 
         /// <summary>
         /// Scans every instance field, public or not, and keeps those holding an
-        /// IEventValueWrapper. A null wrapper value makes GetType throw.
+        /// IEventValueWrapper. A null wrapper value gets the type "Unknown (NULL)", as in AddAttribute.
         /// </summary>
         public static List<Attribute> ConstructAttributes(object o)
         {
@@ -509,7 +509,7 @@ namespace Nest.Core.Domain.Data
                     return new Attribute
                     {
                         Value = new ModVar<object>(obj, wrapper.Name),
-                        Type = obj.GetType().ToString()
+                        Type = obj?.GetType().ToString() ?? "Unknown (NULL)"
                     };
                 }).ToList();
             return attributes;

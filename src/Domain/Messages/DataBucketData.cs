@@ -36,8 +36,8 @@ namespace Nest.Core.Domain.Messages {
         }
 
         /// <summary>
-        /// Gathers each "{key}" in order. A second '{' before the closing brace restarts the key;
-        /// an unclosed brace adds nothing.
+        /// Gathers each "{key}" in order. A second '{' before the closing brace restarts the key, so
+        /// "{a{b}" yields "{b}" and keeps "{a" in place; an unclosed brace adds nothing.
         /// </summary>
         private static List<string> ConstructKeys(string desc) {
             List<string> keys = new List<string>();
@@ -54,11 +54,9 @@ namespace Nest.Core.Domain.Messages {
                     }
 
                     if (desc[i] == '{') {
-                        // The '{' is then appended, so "{a{b}" yields the key "{{b}" and the text
-                        // "{a{b}" keeps "{a" in place.
                         key = "";
                     }
-                    key += desc[i];
+                    else key += desc[i];
                     i++;
                 }
             }
