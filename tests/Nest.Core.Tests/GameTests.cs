@@ -158,10 +158,10 @@ namespace Nest.Core.Tests
             trigger.Context = new Context();
             Assert.Equal(4, trigger.Invoke(2));
             Assert.StartsWith("Task failed to execute", Assert.Throws<Exception>(() => trigger.Invoke("two")).Message);
-            trigger.Task = new Action(() => throw new ArgumentOutOfRangeException("range"));
+            trigger.Task = new Action(() => throw new InvalidOperationException("no target"));
             var failure = Assert.Throws<Exception>(() => trigger.Invoke());
-            Assert.IsType<ArgumentOutOfRangeException>(failure.InnerException);
-            Assert.StartsWith("Task failed to execute [Specified argument", failure.Message);
+            Assert.IsType<InvalidOperationException>(failure.InnerException);
+            Assert.StartsWith("Task failed to execute [no target,", failure.Message);
         }
     }
 }
