@@ -131,7 +131,7 @@ namespace Nest.Core.Domain {
         public void BroadcastPlayers() {
             List<PlayerData> playerData = Players.Select(p => (MessageData) p.Player as PlayerData).ToList();
             ResultReceivers.ForEach(r => {
-                Result result = new Result(3) {
+                Result result = new Result((int) ResultType.Players) {
                     ResultData = new PlayersData {
                         OwnPlayerId = r.Id,
                         Players = playerData,

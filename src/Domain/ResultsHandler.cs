@@ -94,7 +94,7 @@ namespace Nest.Core.Domain
                     ValueName = wrapper.Name,
                     Value = wrapper.Value
                 },
-                ResultType = 1
+                ResultType = (int) ResultType.ValueChange
             }));
             // Writing the wrapper back matters when it is a value type: the listener was added to
             // the boxed copy, and without SetValue the field would keep the copy without a
@@ -120,7 +120,7 @@ namespace Nest.Core.Domain
                     ValueName = attr.Name,
                     Value = val
                 },
-                ResultType = 1
+                ResultType = (int) ResultType.ValueChange
             });
         }
 
@@ -131,12 +131,12 @@ namespace Nest.Core.Domain
                     ValueName = wrapper.Name,
                     Value = val
                 },
-                ResultType = 1
+                ResultType = (int) ResultType.ValueChange
             }));
         }
 
         private Result GenerateObjectDestroyedResult(NestObject nestObject) {
-            Result result = new Result(2) {
+            Result result = new Result((int) ResultType.ObjectDestroyed) {
                 ResultData = new NestObjectDestroyedData {
                     NestObjectId = nestObject.Id
                 }
@@ -149,7 +149,7 @@ namespace Nest.Core.Domain
         /// The NestObject itself is the payload, so receivers get its whole state at creation time.
         /// </summary>
         private Result GenerateObjectCreatedResult(NestObject e) {
-            Result result = new Result(0) {
+            Result result = new Result((int) ResultType.ObjectCreated) {
                 ResultData = e
             };
 
@@ -163,7 +163,7 @@ namespace Nest.Core.Domain
         private Result GenerateTriggerResult(string eventName, NestObject triggerSource, object[] parameters) {
             object[] serializableParameters = parameters?.ToList().Where(IsSerializableParameter).Select(SerializeParameter).ToArray();
             Result result = new Result {
-                ResultType = 4,
+                ResultType = (int) ResultType.Event,
                 ResultData = new TriggerData {
                     TriggerSourceEntityId = triggerSource != null ? triggerSource.Id : 0,
                     TriggerType = eventName,
