@@ -58,18 +58,16 @@ namespace Nest.Core.Domain
         public void Trigger(Type type, Context context, params object[] parameters)
         {
             Logger.Log($"[EventHandler] Triggering event {type}");
-            // Retrieve event
-            var evt = type;
 
-            if (!events.ContainsKey(evt))
+            if (!events.ContainsKey(type))
             {
-                Debug.WriteLine($"Event {evt} is not registered (no listeners were added yet).");
+                Debug.WriteLine($"Event {type} is not registered (no listeners were added yet).");
                 return;
             }
 
             // Copy list so we will not iterate over it
             var copy = new List<object>();
-            copy.AddRange(events[evt]);
+            copy.AddRange(events[type]);
 
             foreach (Delegate listener in copy)
             {
@@ -81,13 +79,13 @@ namespace Nest.Core.Domain
                     }
                     catch
                     {
-                        Logger.LogWarning($"Could not call event [{evt}] on listener [{listener.GetType()}]. Method failed or wrong parameters.");
+                        Logger.LogWarning($"Could not call event [{type}] on listener [{listener.GetType()}]. Method failed or wrong parameters.");
                     }
                 }
                 else
                 {
-                    Debug.WriteLine($"Removing listener from event [{evt}] because it is null.");
-                    events[evt].Remove(listener);
+                    Debug.WriteLine($"Removing listener from event [{type}] because it is null.");
+                    events[type].Remove(listener);
                 }
             }
         }

@@ -40,11 +40,10 @@ namespace Nest.Core.Domain {
             get {
                 if (!RequiresTarget || !AvailableTargets.Any()) return null;
                 if (preferableTarget != null) return preferableTarget;
-                var availableTargets = AvailableTargets;
-                preferableTarget = availableTargets[0];
+                preferableTarget = AvailableTargets[0];
                 double prefWeight = Weight(preferableTarget);
-                for (int i = 1; i < availableTargets.Count; i++) {
-                    var target = availableTargets[i];
+                for (int i = 1; i < AvailableTargets.Count; i++) {
+                    var target = AvailableTargets[i];
                     var weight = Weight(target);
                     // Strict greater-than, so on a tie the earlier target wins. Weights 3, 5, 5
                     // pick index 1.

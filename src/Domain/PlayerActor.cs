@@ -62,7 +62,7 @@ namespace Nest.Core.Domain {
         public void Callback(int actionId, object[] parameters) {
 
             if (RegisteredActions.Union(TemporaryActions).All(a => a.Id != actionId)) return;
-            var callback = (Action<int,object[]>) PermanentCallback;
+            var callback = PermanentCallback;
             if (RecentCallback != null) callback = RecentCallback;
             
             RecentCallback = null;

@@ -84,8 +84,7 @@ namespace Nest.Core.Domain
         }
 
         private void ProcessFieldInfo(Player p, FieldInfo f) {
-            object boxed = f.GetValue(p);
-            IEventValueWrapper wrapper = (IEventValueWrapper) (boxed);
+            IEventValueWrapper wrapper = (IEventValueWrapper) f.GetValue(p);
             // This listener reports wrapper.Value at the moment it fires, while the NestObject
             // listener reports the value passed in.
             wrapper.AddListener(val => AddResult(new Result {
@@ -103,8 +102,7 @@ namespace Nest.Core.Domain
         }
         
         private void ProcessFieldInfo(NestObject nestObject, FieldInfo f) {
-            object boxed = f.GetValue(nestObject);
-            IEventValueWrapper wrapper = (IEventValueWrapper) (boxed);
+            IEventValueWrapper wrapper = (IEventValueWrapper) f.GetValue(nestObject);
             RegisterValueWrapperEvent(nestObject, wrapper);
             f.SetValue(nestObject, wrapper);
         }
@@ -136,24 +134,20 @@ namespace Nest.Core.Domain
         }
 
         private Result GenerateObjectDestroyedResult(NestObject nestObject) {
-            Result result = new Result((int) ResultType.ObjectDestroyed) {
+            return new Result((int) ResultType.ObjectDestroyed) {
                 ResultData = new NestObjectDestroyedData {
                     NestObjectId = nestObject.Id
                 }
             };
-
-            return result;
         }
 
         /// <summary>
         /// The NestObject itself is the payload, so receivers get its whole state at creation time.
         /// </summary>
         private Result GenerateObjectCreatedResult(NestObject e) {
-            Result result = new Result((int) ResultType.ObjectCreated) {
+            return new Result((int) ResultType.ObjectCreated) {
                 ResultData = e
             };
-
-            return result;
         }
 
         /// <summary>
@@ -162,7 +156,7 @@ namespace Nest.Core.Domain
         /// </summary>
         private Result GenerateTriggerResult(string eventName, NestObject triggerSource, object[] parameters) {
             object[] serializableParameters = parameters?.ToList().Where(IsSerializableParameter).Select(SerializeParameter).ToArray();
-            Result result = new Result {
+            return new Result {
                 ResultType = (int) ResultType.Event,
                 ResultData = new TriggerData {
                     TriggerSourceEntityId = triggerSource != null ? triggerSource.Id : 0,
@@ -170,8 +164,6 @@ namespace Nest.Core.Domain
                     Parameters = serializableParameters ?? new object[] { }
                 }
             };
-
-            return result;
         }
 
         /// <summary>

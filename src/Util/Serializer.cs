@@ -86,8 +86,7 @@ namespace Nest.Core.Util
         public static string SerializeToString(object item)
         {
             byte[] data = Serialize(item);
-            string base64 = System.Convert.ToBase64String(data);
-            return base64;
+            return System.Convert.ToBase64String(data);
         }
 
         public static object DeserializeFromString(string content)

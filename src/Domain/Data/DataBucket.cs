@@ -159,8 +159,7 @@ namespace Nest.Core.Domain.Data
         /// </summary>
         private AttributeChangeType DefaultChangeType()
         {
-            var defaultValue = DefaultValue();
-            switch (defaultValue)
+            switch (DefaultValue())
             {
                 case int _:
                 case float _:
@@ -420,8 +419,7 @@ namespace Nest.Core.Domain.Data
         /// </summary>
         public T GetValue<T>(string key)
         {
-            var val = (T) Attributes[key.ToLower()].Value;
-            return val;
+            return (T) Attributes[key.ToLower()].Value;
         }
 
         public bool HasAttribute(string key)
@@ -481,7 +479,7 @@ namespace Nest.Core.Domain.Data
             };
         }
 
-        public MessageData MessageData => (MessageData) this;
+        public MessageData MessageData => this;
     }
     
     
@@ -500,19 +498,18 @@ namespace Nest.Core.Domain.Data
         /// </summary>
         public static List<Attribute> ConstructAttributes(object o)
         {
-            var attributes = o.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
+            return o.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
                 .Select(f => f.GetValue(o))
                 .OfType<IEventValueWrapper>()
                 .Select(wrapper =>
                 {
-                    var obj = wrapper.Value is MessageData messageData ? messageData : wrapper.Value;
+                    var obj = wrapper.Value;
                     return new Attribute
                     {
                         Value = new ModVar<object>(obj, wrapper.Name),
                         Type = obj?.GetType().ToString() ?? "Unknown (NULL)"
                     };
                 }).ToList();
-            return attributes;
         }
     }
     
