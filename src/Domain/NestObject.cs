@@ -154,16 +154,16 @@ namespace Nest.Core.Domain
         /// <summary>
         /// Implicitly converts the NestObject to a MessageData type to be sent over the network.
         /// </summary>
-        public static implicit operator MessageData(NestObject db)
+        public static implicit operator MessageData(NestObject nestObject)
         {
             var msg = new NestObjectData()
             {
-                Name = db.Name,
-                Id = db.Id,
-                Attributes = Data.Attribute.ConstructAttributes(db).Union(db.Attributes.Values).ToList()
+                Name = nestObject.Name,
+                Id = nestObject.Id,
+                Attributes = Data.Attribute.ConstructAttributes(nestObject).Union(nestObject.Attributes.Values).ToList()
             };
 
-            foreach (var keyPair in db.Attributes)
+            foreach (var keyPair in nestObject.Attributes)
             {
                 msg.UpdateValue(keyPair.Key, keyPair.Value.Value.Value);
             }

@@ -34,11 +34,11 @@ namespace Nest.Core.Domain {
             HasSurrendered = true;
         }
         
-        public static implicit operator MessageData(Player c) {
+        public static implicit operator MessageData(Player player) {
             PlayerData data = new PlayerData {
-                PlayerId = c.Id,
-                PlayerName = c.Name,
-                Attributes = Attribute.ConstructAttributes(c).Union(c.Attributes.Values).ToList()
+                PlayerId = player.Id,
+                PlayerName = player.Name,
+                Attributes = Attribute.ConstructAttributes(player).Union(player.Attributes.Values).ToList()
             };
             return data;
         }

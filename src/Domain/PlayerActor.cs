@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Nest.Core.Domain.Data;
 using Nest.Core.Domain.Messages;
-using Attribute = System.Attribute;
 
 namespace Nest.Core.Domain {
     public abstract class PlayerActor: IResultReceiver {

@@ -72,15 +72,15 @@ namespace Nest.Core.Domain
                 .ForEach(f => ProcessFieldInfo(p, f));
         }
         
-        private void CreateAutoResults(NestObject c) {
-            c.GetType()
+        private void CreateAutoResults(NestObject nestObject) {
+            nestObject.GetType()
                 .GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)
-                .Where(f => f.GetValue(c) is IEventValueWrapper).ToList()
-                .ForEach(f => ProcessFieldInfo(c, f));
+                .Where(f => f.GetValue(nestObject) is IEventValueWrapper).ToList()
+                .ForEach(f => ProcessFieldInfo(nestObject, f));
             
             // Attribute values are hooked as well as fields. Calling this twice for the same
             // object adds a second listener and doubles each change result.
-            c.Attributes.Values.ToList().ForEach(a => RegisterValueWrapperEvent(c, a.Value));
+            nestObject.Attributes.Values.ToList().ForEach(a => RegisterValueWrapperEvent(nestObject, a.Value));
         }
 
         private void ProcessFieldInfo(Player p, FieldInfo f) {
@@ -122,10 +122,10 @@ namespace Nest.Core.Domain
             });
         }
 
-        private void RegisterValueWrapperEvent(NestObject c, IEventValueWrapper wrapper) {
+        private void RegisterValueWrapperEvent(NestObject nestObject, IEventValueWrapper wrapper) {
             wrapper.AddListener(val => AddResult(new Result {
                 ResultData = new ValueChangeResultData {
-                    ComponentId = c.Id,
+                    ComponentId = nestObject.Id,
                     ValueName = wrapper.Name,
                     Value = val
                 },
@@ -144,9 +144,9 @@ namespace Nest.Core.Domain
         /// <summary>
         /// The NestObject itself is the payload, so receivers get its whole state at creation time.
         /// </summary>
-        private Result GenerateObjectCreatedResult(NestObject e) {
+        private Result GenerateObjectCreatedResult(NestObject nestObject) {
             return new Result((int) ResultType.ObjectCreated) {
-                ResultData = e
+                ResultData = nestObject
             };
         }
 

@@ -348,10 +348,10 @@ namespace Nest.Core.Domain.Data
         public void RemoveModifiersWithId(int identifier)
         {
             Logger.Log($"[DataBucket] Removing modifiers with ID {identifier}");
-            foreach (Attribute value in Attributes.Values)
+            foreach (Attribute attribute in Attributes.Values)
             {
-                Logger.Log($"[DataBucket] Removing modifiers with ID {identifier} from attribute {value.Name}");
-                value.Value.RemoveModifiersWithId(identifier);
+                Logger.Log($"[DataBucket] Removing modifiers with ID {identifier} from attribute {attribute.Name}");
+                attribute.Value.RemoveModifiersWithId(identifier);
             }
         }
         
