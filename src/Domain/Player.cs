@@ -35,12 +35,11 @@ namespace Nest.Core.Domain {
         }
         
         public static implicit operator MessageData(Player player) {
-            PlayerData data = new PlayerData {
+            return new PlayerData {
                 PlayerId = player.Id,
                 PlayerName = player.Name,
                 Attributes = Attribute.ConstructAttributes(player).Union(player.Attributes.Values).ToList()
             };
-            return data;
         }
     }
 }

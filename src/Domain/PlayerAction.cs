@@ -66,14 +66,13 @@ namespace Nest.Core.Domain {
         }
         
         public static implicit operator PlayerActionData(PlayerAction action) {
-            PlayerActionData result = new PlayerActionData {
+            return new PlayerActionData {
                 AbilityId = action.Id,
                 ActionType = action.Type,
                 AvailableTargetsIds = action.AvailableTargets?.Select(e => e.Id).ToArray(),
                 RequiresTarget = action.RequiresTarget,
                 Attributes = Attribute.ConstructAttributes(action)
             };
-            return result;
         }
         
     }

@@ -513,7 +513,6 @@ namespace Nest.Core.Domain.Data
         }
     }
     
-    // Name comes from ModVar
     [Serializable]
     public partial class ModVar<T> : IEquatable<T>, IEquatable<ModVar<T>>, IEventValueWrapper, IComparable, 
         IComparable<ModVar<T>>, IComparable<T>, System.Runtime.Serialization.ISerializable
