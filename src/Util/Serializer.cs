@@ -108,8 +108,7 @@ namespace Nest.Core.Util
         {
             using (FileStream fileStream = new FileStream(file, FileMode.Open))
             {
-                BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = Formatter.Binder };
-                var result = binaryFormatter.Deserialize(fileStream);
+                var result = Formatter.Deserialize(fileStream);
                 fileStream.Flush();
                 return result;
             }
